@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Gives killers with a material of their own (a BossCube's copy) the colour and sphere values
-/// that the colour system puts on the level's killer material.
+/// Gives killers with a material of their own (a BossCube's copy) the sphere values that the
+/// colour system puts on the level's killer material; their colours stay their own.
 /// </summary>
 public class ColorChangeKillersSystem : MonoBehaviour {
 	public Material killerMaterial;
@@ -23,10 +23,9 @@ public class ColorChangeKillersSystem : MonoBehaviour {
 			return;
 		}
 		foreach (Material m in uniqueMaterials) {
-			m.color = killerMaterial.color;
-			m.SetVector("_SpherePos", killerMaterial.GetVector("_SpherePos"));
-			m.SetFloat("_SphereRadius", killerMaterial.GetFloat("_SphereRadius"));
-			m.SetColor("_SphereColor", killerMaterial.GetColor("_SphereColor"));
+			m.SetVector("_Center", killerMaterial.GetVector("_Center"));
+			m.SetFloat("_Radius", killerMaterial.GetFloat("_Radius"));
+			m.SetColor("_Color2", killerMaterial.GetColor("_Color2"));
 		}
 	}
 }

@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// Colours the level from its active colour spheres. Each frame the level materials of an active
-/// sphere's ColorChanges get the sphere's centre, radius and target colour; removing a sphere
-/// leaves its target colours on the level for good and makes it the previous sphere.
+/// sphere's ColorChanges get the sphere's centre, radius and target colour (_Center, _Radius,
+/// _Color2); removing a sphere leaves its target colours on the level for good and makes it the
+/// previous sphere.
 /// </summary>
 public class ColorChangeSystem : MonoBehaviour {
 	/// <summary>
@@ -16,7 +17,6 @@ public class ColorChangeSystem : MonoBehaviour {
 	ColorSphere previousColorSphere;
 	Color currentBlockColor = Color.white;
 	List<Material> deathUpdateMaterials = new List<Material>();
-	Dictionary<Material, Color> colorsBeforeDeath = new Dictionary<Material, Color>();
 
 	void Awake() {
 		Globals.colorChangeSystem = this;
@@ -36,7 +36,7 @@ public class ColorChangeSystem : MonoBehaviour {
 		activeColorSpheres.Remove(sphere);
 		foreach (ColorChange change in Changes(sphere)) {
 			change.sharedMaterial.color = change.targetColorMaterial.color;
-			change.sharedMaterial.SetFloat("_SphereRadius", 0);
+			change.sharedMaterial.SetFloat("_Radius", 0);
 			if (change.sharedMaterial == blockMaterial) {
 				currentBlockColor = change.targetColorMaterial.color;
 			}
@@ -49,19 +49,9 @@ public class ColorChangeSystem : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The colour blocks have now: the block material's target colour once a sphere covers the
-	/// whole level (radius 1000), else the last colour applied.
+	/// The colour blocks have now: the block colour that the last removed sphere left.
 	/// </summary>
 	public Color GetCurrentBlockColor() {
-		foreach (ColorSphere sphere in activeColorSpheres) {
-			if (sphere && sphere.GetCurrentRadius() >= 1000) {
-				foreach (ColorChange change in Changes(sphere)) {
-					if (change.sharedMaterial == blockMaterial) {
-						return change.targetColorMaterial.color;
-					}
-				}
-			}
-		}
 		return currentBlockColor;
 	}
 
@@ -70,27 +60,12 @@ public class ColorChangeSystem : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Darkens the registered materials by value percent (0 to 100) from their colour when the
-	/// darkening began; 0 gives them that colour back.
+	/// Sets _Death on the registered materials to the death value (0 to 100); their colours stay
+	/// their owners'.
 	/// </summary>
 	public void UpdateDeathValue(float value) {
 		foreach (Material m in deathUpdateMaterials) {
-			if (value <= 0) {
-				Color before;
-				if (colorsBeforeDeath.TryGetValue(m, out before)) {
-					m.color = before;
-				}
-				continue;
-			}
-			if (!colorsBeforeDeath.ContainsKey(m)) {
-				colorsBeforeDeath[m] = m.color;
-			}
-			Color c = Color.Lerp(colorsBeforeDeath[m], Color.black, value / 100);
-			c.a = colorsBeforeDeath[m].a;
-			m.color = c;
-		}
-		if (value <= 0) {
-			colorsBeforeDeath.Clear();
+			m.SetFloat("_Death", value);
 		}
 	}
 
@@ -104,9 +79,9 @@ public class ColorChangeSystem : MonoBehaviour {
 
 	void UpdateSphere(ColorSphere sphere) {
 		foreach (ColorChange change in Changes(sphere)) {
-			change.sharedMaterial.SetVector("_SpherePos", sphere.transform.position);
-			change.sharedMaterial.SetFloat("_SphereRadius", sphere.GetCurrentRadius());
-			change.sharedMaterial.SetColor("_SphereColor", change.targetColorMaterial.color);
+			change.sharedMaterial.SetVector("_Center", sphere.transform.position);
+			change.sharedMaterial.SetFloat("_Radius", sphere.GetCurrentRadius());
+			change.sharedMaterial.SetColor("_Color2", change.targetColorMaterial.color);
 		}
 	}
 

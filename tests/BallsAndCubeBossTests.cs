@@ -319,10 +319,14 @@ public class BallsAndCubeBossTests
 		int evolved = 0;
 		cube4.evolvedEvent += c => evolved++;
 
+		// The level's killer material does not cover the cube's own hit fade from black to white.
+		Globals.killerColorChangeSystem.killerMaterial = new Material((Shader)null);
 		Host.Step(2);
 		cube16.LaserHit(null);
 		Assert.Equal(8, Flying(pool).Count);
-		Host.Step(120);
+		Host.Step(15);
+		Assert.Equal(0.6f, cube16.GetUniqueMaterial().color.r, 1);
+		Host.Step(105);
 		Assert.False(cube16.gameObject.activeSelf);
 		Assert.True(cube8.IsStarted());
 		Assert.Equal(new Vector3(-2, 4, 0), cube8.transform.position);

@@ -146,7 +146,7 @@ public class DeathTests
 		Assert.Equal(1, Globals.levelsManager.GetCurrentCheckPoint());
 		Assert.Equal(9, gfx.transform.position.y, 2);
 		Host.Step(10);
-		Assert.True(block.color.r < 0.3f);
+		Assert.True(block.GetFloat("_Death") > 50);
 
 		Host.Step(50);
 		Assert.Equal(1, killed);
@@ -155,7 +155,7 @@ public class DeathTests
 		Assert.True(player.IsOnGround());
 		Assert.Equal(10, player.transform.position.x, 2);
 		Assert.Equal(0, player.transform.position.y, 2);
-		Assert.Equal(Color.white, block.color);
+		Assert.Equal(0, block.GetFloat("_Death"));
 	}
 
 	static Key Key(float x)
