@@ -43,6 +43,9 @@ public class MyCharacterController : GroundbasedController {
 	List<IFloatPlayer> floatZones = new List<IFloatPlayer>();
 	List<Key> currentKeys = new List<Key>();
 	List<PowerUp.PowerType> abilities = new List<PowerUp.PowerType>();
+	// What the last physics step found, kept for scripts that ask after base.FixedUpdate has
+	// cleared the counts.
+	bool touchedWallLeft, touchedWallRight, touchedCeiling;
 
 	void Awake() {
 		Globals.player = gameObject;
@@ -54,6 +57,9 @@ public class MyCharacterController : GroundbasedController {
 
 	new void FixedUpdate() {
 		UpdateMovement();
+		touchedWallLeft = noOfLeftWallCollisions > 0;
+		touchedWallRight = noOfRightWallCollisions > 0;
+		touchedCeiling = noOfCeilingCollisions > 0;
 		base.FixedUpdate();
 	}
 
@@ -146,15 +152,15 @@ public class MyCharacterController : GroundbasedController {
 	}
 
 	public bool IsTouchingWallLeft() {
-		return noOfLeftWallCollisions > 0;
+		return touchedWallLeft || noOfLeftWallCollisions > 0;
 	}
 
 	public bool IsTouchingWallRight() {
-		return noOfRightWallCollisions > 0;
+		return touchedWallRight || noOfRightWallCollisions > 0;
 	}
 
 	public bool IsTouchingCeiling() {
-		return noOfCeilingCollisions > 0;
+		return touchedCeiling || noOfCeilingCollisions > 0;
 	}
 
 	public Vector2 GetVelocity() {

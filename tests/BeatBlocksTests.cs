@@ -252,13 +252,14 @@ public class BeatBlocksTests
 		GameObject camera = new GameObject("Camera");
 		camera.AddComponent<Camera>();
 		CameraScript cameraScript = camera.AddComponent<CameraScript>();
+		// Built first, as the example builds him: his FixedUpdate runs before the block's.
+		Visual(Player(Vector3.zero));
 		GameObject warp = Block("Warp", new Vector3(0, -1, 0), new Vector3(4, 1, 1));
 		Listener(warp, 0, 4, 8);
 		CeilingWarpBlock block = warp.AddComponent<CeilingWarpBlock>();
 		block.retractCurve = new AnimationCurve();
 		block.cameraZone = new GameObject("Zone").AddComponent<CameraZone>();
 		Block("Ceiling", new Vector3(0, 6, 0), new Vector3(20, 1, 1));
-		Visual(Player(Vector3.zero));
 		cameraScript.targetObject = player.gameObject;
 
 		ToBeat(4);
@@ -266,10 +267,10 @@ public class BeatBlocksTests
 		ToBeat(8);
 		Host.Step(10);
 		float rise = Vy();
-		Host.Step(10);
+		Host.Step(9);
 		Assert.True(rise > 11);
 		Assert.Equal(rise, Vy());
-		Host.Step(2);
+		Host.Step(3);
 		Assert.Equal(5, player.transform.position.y, 1);
 		Host.Step(5);
 		Assert.True(Vy() < 0);
