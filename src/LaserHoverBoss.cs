@@ -166,10 +166,14 @@ public class LaserHoverBoss : MonoBehaviour
 
     public void StartBoss()
     {
+        currentVelocity = Vector3.zero;
+        myState = MyState.EnterScene;
+        laserBeams.SetActive(true);
     }
 
     public void StartChaseState()
     {
+        myState = MyState.ChasePlayer;
     }
 
     bool respawned = false;

@@ -547,6 +547,27 @@ public class BossesTests
 	}
 
 	[Fact]
+	public void HoverBossWakesOnStartBossReturnsToItsPlaceAndThenChasesThePlayer()
+	{
+		LaserHoverBoss boss = HoverBoss();
+		boss.transform.position = new Vector3(-6, 9, 0);
+		Host.RunSeconds(1);
+		Assert.Equal(new Vector3(-6, 9, 0), boss.transform.position);
+		Assert.Empty(Events(boss));
+
+		boss.StartBoss();
+		Assert.True(boss.laserBeams.active);
+		Host.RunSeconds(8);
+		Assert.Equal(0, boss.transform.position.x, 1);
+		Assert.Equal(5, boss.transform.position.y, 1);
+		Assert.Contains("_BossEntered", Events(boss));
+		boss.StartChaseState();
+		Host.RunSeconds(8);
+		Assert.InRange(boss.transform.position.x, 8.5f, 11.5f);
+		Assert.InRange(boss.transform.position.y, 3.5f, 6.5f);
+	}
+
+	[Fact]
 	public void HoverBossTakesAHitAndResumesTheChaseOnBeatZero()
 	{
 		LaserHoverBoss boss = HoverBoss();
