@@ -25,7 +25,7 @@ public static class Level
 	}
 
 	/// The player as the game joins him: a rigidbody with the controller, the collider on the
-	/// first child and the shapes visual under it.
+	/// first child and the shapes visual under it. Death is added to him in Build.
 	static MyCharacterController Player()
 	{
 		GameObject go = new GameObject("Player");
@@ -35,13 +35,26 @@ public static class Level
 		visual.SetActive(false);
 		visual.transform.parent = go.transform;
 		VisualShapes shapes = visual.AddComponent<VisualShapes>();
-		GameObject shape = Box("Shape", Vector3.zero, Vector3.one, false);
-		Object.Destroy(shape.collider);
-		shape.AddComponent<Animation>().clip = new AnimationClip { name = "morph" };
-		shape.transform.parent = visual.transform;
-		PlayerShapeAnimation morph = shape.AddComponent<PlayerShapeAnimation>();
-		shapes.jumpFromCircle = shapes.jumpFromSquare = shapes.landRun = shapes.landStand = morph;
-		shapes.runLeft = shapes.runRight = shapes.stopLeft = shapes.stopRight = shapes.idle = shapes.idleCircle = morph;
+		// One shape for each slot: VisualShapes.Awake inits every slot, and Init runs once a shape.
+		PlayerShapeAnimation[] morphs = new PlayerShapeAnimation[10];
+		for (int i = 0; i < morphs.Length; i++)
+		{
+			GameObject shape = Box("Shape" + i, Vector3.zero, Vector3.one, false);
+			Object.Destroy(shape.collider);
+			shape.AddComponent<Animation>().clip = new AnimationClip { name = "morph" };
+			shape.transform.parent = visual.transform;
+			morphs[i] = shape.AddComponent<PlayerShapeAnimation>();
+		}
+		shapes.jumpFromCircle = morphs[0];
+		shapes.jumpFromSquare = morphs[1];
+		shapes.landRun = morphs[2];
+		shapes.landStand = morphs[3];
+		shapes.runLeft = morphs[4];
+		shapes.runRight = morphs[5];
+		shapes.stopLeft = morphs[6];
+		shapes.stopRight = morphs[7];
+		shapes.idle = morphs[8];
+		shapes.idleCircle = morphs[9];
 		visual.SetActive(true);
 		return go.AddComponent<MyCharacterController>();
 	}
@@ -80,7 +93,7 @@ public static class Level
 		beatMaster.startBeatTime = 0.5f;
 		globals.AddComponent<ColorChangeSystem>().blockMaterial = new Material((Shader)null);
 		globals.AddComponent<LevelsManager>();
-		globals.AddComponent<Death>();
+		player.gameObject.AddComponent<Death>();
 
 		Box("Floor", new Vector3(10, -1, 0), new Vector3(60, 1, 1), false);
 

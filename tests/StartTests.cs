@@ -17,6 +17,8 @@ public class StartTests
 		Input.SetKey(KeyCode.RightArrow, true);
 		Host.RunSeconds(4f);
 
+		// Death lives on the player, where PlayerAudio and TitleScreen look for it.
+		Assert.Same(Globals.death, player.GetComponent<Death>());
 		Assert.Single(player.GetCurrentKeys());
 		Assert.Equal(1, Globals.levelsManager.GetCurrentCheckPoint());
 		Assert.Equal(1, deaths);
