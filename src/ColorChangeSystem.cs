@@ -49,7 +49,8 @@ public class ColorChangeSystem : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The colour blocks have now: the block colour that the last removed sphere left.
+	/// The colour blocks have now: the target colour the last removed sphere left, else the block
+	/// material's own.
 	/// </summary>
 	public Color GetCurrentBlockColor() {
 		return currentBlockColor;
