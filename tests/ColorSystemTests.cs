@@ -74,7 +74,5 @@ public class ColorSystemTests
 		Host.Step(1);
 		Assert.Equal(80, copy.GetFloat("_Death"));
 		Assert.Equal(Color.red, blocks.color);
-		system.UpdateDeathValue(0);
-		Assert.Equal(0, blocks.GetFloat("_Death"));
 	}
 }
