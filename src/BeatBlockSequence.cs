@@ -72,9 +72,8 @@ public class BeatBlockSequence : MonoBehaviour {
 				step = gameObj.GetComponent<BeatBlock>();
 			}
 			else {
-				// Non-master children got a BeatBlock in Awake already, so this adds a second one
-				// to the same object.
-				step = gameObj.AddComponent<BeatBlock>();
+				// Non-master children got their BeatBlock in Awake already.
+				step = gameObj.GetComponent<BeatBlock>();
 				step.DisableColorUpdates();				
 			}
 			

@@ -167,9 +167,14 @@ public class BeatBlocksTests
 		BeatBlockSequence sequence = row.AddComponent<BeatBlockSequence>();
 		sequence.isMaterialMaster = true;
 		row.SetActive(true);
+		// A second sequence shares the master's materials and keeps one block a child.
+		GameObject other = new GameObject("Other");
+		Block("Step", new Vector3(0, 5, 0), Vector3.one).transform.parent = other.transform;
+		other.AddComponent<BeatBlockSequence>();
 		Player(new Vector3(4, 0, 0));
 
 		ToBeat(0);
+		Assert.Single(other.transform.GetChild(0).GetComponents<BeatBlock>());
 		Assert.Equal("#..", Solid(sequence));
 		Host.Step(12);
 		Assert.Equal("###", Solid(sequence));
