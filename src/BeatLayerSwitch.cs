@@ -198,7 +198,8 @@ public class BeatLayerSwitch : MonoBehaviour
             MyCharacterController player = Globals.player.GetComponent<MyCharacterController>();
             player.StopForceMoveTo();
 
-            colorSphere.StartExpand();
+            if (colorSphere)
+                colorSphere.StartExpand();
 
 			beatStarted = true;
 			myState = FinishedState;
@@ -302,8 +303,10 @@ public class BeatLayerSwitch : MonoBehaviour
 
                 foreach (var key in player.GetCurrentKeys())
                 {
-                    // Each key goes to the next free slot; this throws if the player carries more
-                    // keys than free slots remain.
+                    // Each key goes to the next free slot; keys beyond the free slots stay with the
+                    // player.
+                    if (attachedKeys.Count >= keyTargets.Count)
+                        break;
                     key.UseKey(keyTargets[attachedKeys.Count]);
                     attachedKeys.Add(key);
                     tmpKeys.Add(key);
@@ -361,10 +364,14 @@ public class BeatLayerSwitch : MonoBehaviour
 	{
 	    if(globalBeatLayer != -1)
 		{
-            // All layers up to this one are switched on, so the earlier music layers keep playing.
-            for (int i = 0; i <= globalBeatLayer; ++i)
+            // All layers up to this one are switched on if asked, so the earlier music layers keep
+            // playing.
+            if (activateAllPreviousLayers)
             {
-                Globals.beatMaster.ActivateBeatLayer(i);
+                for (int i = 0; i <= globalBeatLayer; ++i)
+                {
+                    Globals.beatMaster.ActivateBeatLayer(i);
+                }
             }
 
 	        if (deActivateAllPreviousLayers)

@@ -241,6 +241,28 @@ public class KeysTests
 	}
 
 	[Fact]
+	public void GateWithoutASphereTakesTheKeysItHasSlotsForAndStartsOnlyItsLayer()
+	{
+		Key first = MakeKey(new Vector3(2, 0, 0));
+		Key second = MakeKey(new Vector3(3, 0, 0));
+		BeatLayerSwitch gate = MakeGate(6, 1);
+		gate.colorSphere = null;
+		gate.activateAllPreviousLayers = false;
+		List<string> events = gate.GetComponent<PlayMakerFSM>().Fsm.events;
+		Walk(1);
+		StepUntil(() => events.Count > 0);
+		Walk(0);
+		Assert.Equal(new[] { first }, gate.GetAttachedKeys());
+		Assert.Equal(new[] { second }, player.GetCurrentKeys());
+
+		StepUntil(() => events.Count == 3);
+		Host.Step(2);
+		Assert.Equal("_StartBeat", events[2]);
+		Assert.True(beatMaster.GetBeatLayer(1));
+		Assert.False(beatMaster.GetBeatLayer(0));
+	}
+
+	[Fact]
 	public void BeatTargetsMoveAFreeKeyAndCycleTheirTargets()
 	{
 		Key key = MakeKey(new Vector3(10, 3, 0));
