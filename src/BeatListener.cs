@@ -38,6 +38,17 @@ public class BeatListener : MonoBehaviour
 
 		if ( startActive )
 			isActive = true;
+		else
+			isActive = false;
+	}
+
+	void OnDestroy ()
+	{
+		if ( Globals.beatMaster )
+		{
+			Globals.beatMaster.onBeatPriority -= new GlobalBeatMaster.OnBeat(OnGlobalBeat);
+			Globals.beatMaster.onBeatReset -= new GlobalBeatMaster.OnBeatReset(OnGlobalBeatReset);
+		}
 	}
 
 	void Awake ()

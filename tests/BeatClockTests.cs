@@ -39,6 +39,9 @@ public class BeatClockTests
 		master.onBeat += i => { heard.Add("B" + i); beatTimes.Add(Time.time); };
 		BeatListener listener = Listener(0, 4);
 		listener.onBeat += () => heard.Add("L");
+		BeatListener quiet = Listener(0, 4);
+		quiet.startActive = false;
+		quiet.onBeat += () => heard.Add("Q");
 
 		Host.RunSeconds(0.5f);
 		Assert.Empty(heard);
@@ -56,6 +59,7 @@ public class BeatClockTests
 			}
 		}
 		Assert.Equal(new[] { "P0", "P4", "P0", "P4" }, afterListener);
+		Assert.DoesNotContain("Q", heard);
 		Assert.Equal(heard.IndexOf("P5") + 1, heard.IndexOf("B5"));
 	}
 }
