@@ -53,14 +53,15 @@ public class CameraScript : MonoBehaviour
 	
 
 	/// <summary>
-	/// The projection is flipped around each render, and backface culling is inverted so the
-	/// flipped geometry still draws.
+	/// The projection is reset and flipped before each render, and backface culling is inverted so
+	/// the flipped geometry still draws.
 	/// </summary>
 	void OnPreRender()
 	{
 		if( cameraIsMirrored )
 		{
 			GL.SetRevertBackfacing( true );
+			GetComponent<Camera>().ResetProjectionMatrix();
 			MirrorCamera ();
 		}
 	}

@@ -82,6 +82,22 @@ public class MusicAndCameraTests
 	}
 
 	[Fact]
+	public void MirroredCameraRendersEveryFrameFlipped()
+	{
+		MirrorModeManager.mirrorModeActive = true;
+		MyCharacterController player = Scenes.Player(Vector3.zero);
+		player.transform.GetChild(0).gameObject.AddComponent<AudioListener>();
+		GameObject cameraObject = new GameObject("Camera");
+		cameraObject.AddComponent<Camera>();
+		cameraObject.AddComponent<CameraScript>().targetObject = player.gameObject;
+		ProjectionProbe probe = cameraObject.AddComponent<ProjectionProbe>();
+		Host.Step(3);
+		MirrorModeManager.mirrorModeActive = false;
+
+		Assert.Equal(new[] { -1f, -1f, -1f }, probe.seen);
+	}
+
+	[Fact]
 	public void SharedSoundTakesVolumeAndPanFromItsActiveEmitters()
 	{
 		Level.Build();
@@ -105,4 +121,12 @@ public class MusicAndCameraTests
 		Host.Step(1);
 		Assert.Equal(0, shared.audio.volume);
 	}
+}
+
+/// Reads the camera's projection as the frame renders, after the camera script's OnPreRender.
+public class ProjectionProbe : MonoBehaviour
+{
+	public List<float> seen = new List<float>();
+
+	void OnPreRender() { seen.Add(camera.projectionMatrix.m00); }
 }
