@@ -166,12 +166,13 @@ public class Level1BossSound : MonoBehaviour {
     }
 
     /// <summary>
-    /// Every child AudioSource is stopped on each hit, before the grace check, so this happens even
-    /// inside the first half second.
+    /// Every child AudioSource that does not loop is stopped on each hit, before the grace check, so
+    /// this happens even inside the first half second; the synced loops play on.
     /// </summary>
     private void OnWeaponHit() { 
         foreach (AudioSource source in GetComponentsInChildren<AudioSource>()) {
-            source.Stop();
+            if (!source.loop)
+                source.Stop();
         }
         // Within 0.5 s of the first hit the hit and miss loops are left as they are.
         if (timeAfterFirstHit < 0.5f) {

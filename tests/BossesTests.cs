@@ -203,6 +203,9 @@ public class BossesTests
 		endLoop.audio.Stop();
 		sound.preBoss = sound.weaponLoop = sound.bossMissLoop = sound.bomberHitLoop = sound.bomberMissLoop = sound.shootLeft = sound.shootRight = Sync();
 		sound.bossHitLoop = Sync();
+		sound.bossHitLoop.transform.parent = sound.transform;
+		sound.bossHitLoop.audio.loop = true;
+		sound.bossHitLoop.audio.Play();
 		sound.respawnLoop = Sync();
 		sound.bossHitLoop.audio.mute = true;
 		sound.leftcubes = sound.rightcubes = new List<BossCube>();
@@ -215,6 +218,7 @@ public class BossesTests
 		Assert.True(first.IsDamaged());
 		Assert.Equal(new Vector3(5, 0, 0), fight.arenaBlocker.transform.position);
 		Assert.True(!sound.bossHitLoop.audio.mute && sound.respawnLoop.audio.mute);
+		Assert.True(sound.bossHitLoop.audio.isPlaying);
 		// The next wave comes on the first beat 0 after two seconds; the weapon skips one aim.
 		Host.RunSeconds(1.9f);
 		Assert.False(fight.wave2[0].IsStarted());
