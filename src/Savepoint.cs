@@ -35,9 +35,9 @@ public class Savepoint : MonoBehaviour
 		
 		Globals.beatMaster.onBeat+=OnBeat;
 		
-		// In mirrored view savepoints are hidden; OnEnable keeps the SpawnPoint active since
-		// respawns need it.
-		if(Globals.Camera.GetComponent<CameraScript>().IsCameraMirrored())
+		// In mirrored view savepoints are hidden; like OnEnable, this keeps the SpawnPoint active
+		// since respawns need it.
+		if(Globals.Camera.GetComponent<CameraScript>().IsCameraMirrored() && gameObject.GetComponent<SpawnPoint>() == null)
 		{
  			gameObject.SetActive(false);	
 		}

@@ -158,6 +158,25 @@ public class DeathTests
 		Assert.Equal(0, block.GetFloat("_Death"));
 	}
 
+	[Fact]
+	public void MirroredViewHidesSavepointsButKeepsOneThatIsAlsoASpawnPoint()
+	{
+		Level();
+		Globals.Camera.GetComponent<CameraScript>().MirrorCamera();
+		GameObject plain = Scenes.Box("Save", new Vector3(20, 1, 0), Vector3.one, true);
+		plain.AddComponent<Savepoint>();
+		GameObject both = Scenes.Box("Save and spawn", new Vector3(30, 1, 0), Vector3.one, true);
+		SpawnPoint spawn = both.AddComponent<SpawnPoint>();
+		spawn.dontSpawn = true;
+		spawn.invisibleFloor = both;
+		spawn.blackScreen = both.AddComponent<MeshRenderer>();
+		both.AddComponent<Savepoint>();
+		Host.Step(1);
+
+		Assert.False(plain.activeSelf);
+		Assert.True(both.activeSelf);
+	}
+
 	static Key Key(float x)
 	{
 		GameObject go = Scenes.Box("Key", new Vector3(x, 1, 0), Vector3.one, true);
