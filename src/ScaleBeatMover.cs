@@ -117,6 +117,12 @@ public class ScaleBeatMover : MonoBehaviour,IGroundVelocity
 
         transform.position = startPos;
         currentTargetId = 1;
+        myMoveState = MyMoveState.idle;
+        velocity = Vector3.zero;
+        if (moverTrackGfx)
+        {
+            moverTrackGfx.material.color = moverTrackStartColor;
+        }
         objectInterpolateGfx.transform.GetChild(0).renderer.enabled = true;
         this.killerBlock.GetComponent<Killer>().SetKillerEnabled(true);
     }

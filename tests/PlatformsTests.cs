@@ -119,6 +119,31 @@ public class PlatformsTests
 	}
 
 	[Fact]
+	public void ScaleMoverResetMidTravelWaitsAtItsStartForTheNextMoveBeat()
+	{
+		GlobalBeatMaster master = Beat();
+		Scenes.Player(new Vector3(0, 10, 0));
+		GameObject block = Block("Block", Vector3.zero, Vector3.one, false);
+		Listener(block, 16, 12);
+		ScaleBeatMover mover = block.AddComponent<ScaleBeatMover>();
+		mover.target1 = Point(0, 0).transform;
+		mover.target2 = Point(2, 0).transform;
+		mover.startMoveBeatListener = Listener(new GameObject("Move"), 16, 4);
+		mover.firstMoveBeatListener = Listener(new GameObject("Never"), 16);
+		mover.objectInterpolateGfx = new GameObject("Gfx");
+		Seen("Shape").transform.parent = mover.objectInterpolateGfx.transform;
+		mover.killerBlock = new GameObject("Killer");
+		mover.killerBlock.AddComponent<Killer>();
+		Host.Step(115);
+		Assert.InRange(block.transform.position.x, 0.5f, 1.5f);
+
+		master.ResetGlobalBeat();
+		Host.Step(3);
+		Assert.Equal(Vector3.zero, block.transform.position);
+		Assert.Equal(Vector3.zero, mover.GetGroundVelocity());
+	}
+
+	[Fact]
 	public void PlayerOnTeleportBlockOnItsBeatReappearsAtItsTargetAfterItsBeats()
 	{
 		Beat();
