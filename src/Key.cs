@@ -496,7 +496,7 @@ public class Key : MonoBehaviour
 
       if (keyCollected)
       {
-				followStartUp = Mathf.Min(1, followStartUp+Time.fixedDeltaTime);
+				followStartUp = Mathf.Min(1, followStartUp+Time.deltaTime);
       }
 
       MyCharacterController mcc = Globals.player.GetComponent<MyCharacterController>();
@@ -543,11 +543,11 @@ public class Key : MonoBehaviour
         {
           // facingFraction swings toward the facing side of the player, faster when the player
           // moves faster sideways and when facing and facingFraction differ more.
-          facingFraction = Mathf.Min(1, facingFraction + Time.fixedDeltaTime * 2 * targetMult * Mathf.Abs(mcc.GetVelocity().x) * 0.25f);
+          facingFraction = Mathf.Min(1, facingFraction + Time.deltaTime * 2 * targetMult * Mathf.Abs(mcc.GetVelocity().x) * 0.25f);
         }
         else
         {
-          facingFraction = Mathf.Max(-1, facingFraction - Time.fixedDeltaTime * 2 * targetMult * Mathf.Abs(mcc.GetVelocity().x) * 0.25f);
+          facingFraction = Mathf.Max(-1, facingFraction - Time.deltaTime * 2 * targetMult * Mathf.Abs(mcc.GetVelocity().x) * 0.25f);
         }
       }
 

@@ -310,10 +310,13 @@ public class SphereWeaponLaser : Weapon
 
     public void SkipNextShoot()
     {
+        skipNextShoot = true;
     }
 
     public void StopLoopSound()
     {
+        if (!collectedSoundLoop)
+            return;
         if (collectedSoundLoop.GetComponent<AudioSync>() != null)
         {
             collectedSoundLoop.GetComponent<AudioSync>().Mute();
@@ -338,7 +341,7 @@ public class SphereWeaponLaser : Weapon
         {
             // Ramps follow strength from 0 to 1 over a second after collection or respawn,
             // preventing a snap toward the player.
-            followStartUp = Mathf.Min(1.0f, followStartUp + Time.fixedDeltaTime);
+            followStartUp = Mathf.Min(1.0f, followStartUp + Time.deltaTime);
         }
 
         Vector3 idlePos;
@@ -351,11 +354,11 @@ public class SphereWeaponLaser : Weapon
             
             if (player.GetFacing() > 0)
             {
-                facingFraction = Mathf.Min(1.0f, facingFraction + Time.fixedDeltaTime * 2.0f * facingDiff);
+                facingFraction = Mathf.Min(1.0f, facingFraction + Time.deltaTime * 2.0f * facingDiff);
             }
             else
             {
-                facingFraction = Mathf.Max(-1.0f, facingFraction - Time.fixedDeltaTime * 2.0f * facingDiff);
+                facingFraction = Mathf.Max(-1.0f, facingFraction - Time.deltaTime * 2.0f * facingDiff);
             }
         }
         else
@@ -383,13 +386,13 @@ public class SphereWeaponLaser : Weapon
         if (laserFraction < 0.5f)
         {
             if (weaponCollected)
-                currentPos = Vector3.Lerp(currentPos, idlePos, Time.fixedDeltaTime * 7.5f * followStartUp * Mathf.Lerp(1.0f, 6.0f, aimFraction));
+                currentPos = Vector3.Lerp(currentPos, idlePos, Time.deltaTime * 7.5f * followStartUp * Mathf.Lerp(1.0f, 6.0f, aimFraction));
             else
-                currentPos = Vector3.Lerp(currentPos, idlePos, Time.fixedDeltaTime * 7.5f);
+                currentPos = Vector3.Lerp(currentPos, idlePos, Time.deltaTime * 7.5f);
         }
         else
         {
-            currentPos = Vector3.Lerp(currentPos, shootPos, Time.fixedDeltaTime * 10.5f);
+            currentPos = Vector3.Lerp(currentPos, shootPos, Time.deltaTime * 10.5f);
         }
         transform.position = currentPos;
     }

@@ -303,6 +303,8 @@ public class WeaponLaser : Weapon
 
     public void StopLoopSound()
     {
+        if (!collectedSoundLoop)
+            return;
         if (collectedSoundLoop.GetComponent<AudioSync>() != null)
         {
             collectedSoundLoop.GetComponent<AudioSync>().Mute();
@@ -323,7 +325,7 @@ public class WeaponLaser : Weapon
 
         if (weaponCollected)
         {
-            followStartUp = Mathf.Min(1.0f, followStartUp + Time.fixedDeltaTime);
+            followStartUp = Mathf.Min(1.0f, followStartUp + Time.deltaTime);
         }
 
         Vector3 idlePos;
@@ -334,11 +336,11 @@ public class WeaponLaser : Weapon
             
             if (player.GetFacing() > 0)
             {
-                facingFraction = Mathf.Min(1.0f, facingFraction + Time.fixedDeltaTime * 2.0f * facingDiff);
+                facingFraction = Mathf.Min(1.0f, facingFraction + Time.deltaTime * 2.0f * facingDiff);
             }
             else
             {
-                facingFraction = Mathf.Max(-1.0f, facingFraction - Time.fixedDeltaTime * 2.0f * facingDiff);
+                facingFraction = Mathf.Max(-1.0f, facingFraction - Time.deltaTime * 2.0f * facingDiff);
             }
         }
         else
@@ -365,13 +367,13 @@ public class WeaponLaser : Weapon
         if (laserFraction < 0.5f)
         {
             if (weaponCollected)
-                currentPos = Vector3.Lerp(currentPos, idlePos, Time.fixedDeltaTime * 7.5f * followStartUp * Mathf.Lerp(1.0f, 6.0f, aimFraction));
+                currentPos = Vector3.Lerp(currentPos, idlePos, Time.deltaTime * 7.5f * followStartUp * Mathf.Lerp(1.0f, 6.0f, aimFraction));
             else
-                currentPos = Vector3.Lerp(currentPos, idlePos, Time.fixedDeltaTime * 7.5f);
+                currentPos = Vector3.Lerp(currentPos, idlePos, Time.deltaTime * 7.5f);
         }
         else
         {
-            currentPos = Vector3.Lerp(currentPos, shootPos, Time.fixedDeltaTime * 10.5f);
+            currentPos = Vector3.Lerp(currentPos, shootPos, Time.deltaTime * 10.5f);
         }
 
         transform.position = currentPos;

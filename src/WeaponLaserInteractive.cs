@@ -115,6 +115,11 @@ public class WeaponLaserInteractive : Weapon
         {
             if (aimActive)
             {
+                if (skipNextShoot)
+                {
+                    skipNextShoot = false;
+                    return;
+                }
 				shootSound.Play();
                 chargeSound.Stop();
                 

@@ -228,6 +228,33 @@ public class SphereBossTests
 	}
 
 	[Fact]
+	public void InteractiveWeaponAimedWithXFiresOnItsBeatsButSkipsOneWhenAsked()
+	{
+		GameObject w = Scenes.Box("Weapon", new Vector3(0, 0.5f, 0), Vector3.one, true);
+		BeatListener beats = w.AddComponent<BeatListener>();
+		beats.beatLength = 4;
+		beats.beatIds = new List<int> { 0 };
+		WeaponLaserInteractive weapon = w.AddComponent<WeaponLaserInteractive>();
+		weapon.gfxNode = Rend("Gfx", Vector3.zero);
+		weapon.gfxLaser = Rend("Laser", Vector3.zero);
+		weapon.chargeSound = w.AddComponent<AudioSource>();
+		weapon.shootSound = new GameObject("Shoot").AddComponent<AudioSource>();
+		weapon.shootSound.clip = AudioClip.Create("shoot", 44100, 1, 44100, false, false);
+		Host.Step(2);
+		List<bool> shots = new List<bool>();
+		beats.onBeat += () => { shots.Add(weapon.shootSound.isPlaying); weapon.shootSound.Stop(); };
+		Input.SetKey(KeyCode.X, true);
+		Host.Step(1);
+		Input.SetKey(KeyCode.X, false);
+		Host.RunSeconds(0.6f);
+
+		weapon.SkipNextShoot();
+		shots.Clear();
+		Until(() => shots.Count == 2);
+		Assert.Equal(new[] { false, true }, shots);
+	}
+
+	[Fact]
 	public void CoreBeamHitsReverseTheRotatersTurnAndPassTheEndBossOn()
 	{
 		// Above the floor, which would stop the beam.
