@@ -57,13 +57,13 @@ public class BeatSwitchOLD : MonoBehaviour {
 	}
 	
 	void OnCollisionEnter(Collision coll) {
-		if (coll.collider.transform.parent.gameObject == Globals.player) {
+		if (coll.collider.transform.parent && coll.collider.transform.parent.gameObject == Globals.player) {
 			noOfPlayerColliders++;
 		}
 	}
 	
 	void OnCollisionExit(Collision coll) {
-		if (coll.collider.transform.parent.gameObject == Globals.player) {
+		if (coll.collider.transform.parent && coll.collider.transform.parent.gameObject == Globals.player) {
 			noOfPlayerColliders--;
 		}
 	}

@@ -267,7 +267,7 @@ public class Mover : MonoBehaviour, IGroundVelocity {
 		MyCharacterController player = Globals.player.GetComponent<MyCharacterController>();
 		// The contact counts only when the player is above the platform's origin, so bumping it
 		// from below or the side does not trigger it.
-		if(player.transform.position.y > transform.position.y && coll.collider.transform.parent.gameObject == Globals.player) {
+		if(player.transform.position.y > transform.position.y && coll.collider.transform.parent && coll.collider.transform.parent.gameObject == Globals.player) {
 			
 			playerIsTouching = true;
 		}

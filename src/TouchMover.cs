@@ -185,7 +185,7 @@ public class TouchMover : MonoBehaviour
 		// Counts only contact from above by the player's child collider, so side or underside
 		// touches do not lift the platform.
 		if(player.transform.position.y > transform.position.y && 
-		   coll.collider.transform.parent.gameObject == Globals.player)
+		   coll.collider.transform.parent && coll.collider.transform.parent.gameObject == Globals.player)
 		{
 			playerIsTouching = true;
 		}

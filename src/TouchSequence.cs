@@ -62,7 +62,7 @@ public class TouchSequence : MonoBehaviour
 		if(!isActive && player.IsOnGround())
 		{
 			if(player.transform.position.y > transform.position.y && 
-			   coll.collider.transform.parent.gameObject == Globals.player)
+			   coll.collider.transform.parent && coll.collider.transform.parent.gameObject == Globals.player)
 			{
 				Activate();
 				
