@@ -453,10 +453,12 @@ public class ColorSphere : MonoBehaviour
 		float t = Mathf.InverseLerp(0.0f, 0.25f, chargeScale);
 		transform.position = Vector3.Lerp(spherePosAtCharge, Globals.player.transform.position, t);
 
-        // Runs whether or not GateAnmation is assigned.
-        Vector3 newPos = GateAnmation.transform.position;
-        newPos.y = transform.position.y;
-        GateAnmation.transform.position = newPos;
+        if (GateAnmation)
+        {
+            Vector3 newPos = GateAnmation.transform.position;
+            newPos.y = transform.position.y;
+            GateAnmation.transform.position = newPos;
+        }
 	}
 	
 	void ExpandState()
@@ -477,7 +479,7 @@ public class ColorSphere : MonoBehaviour
 			
 			// Once an auto-expand gate's animation stops, its lower renderer is reparented to this
 			// object's parent and pushed back to z 10 so it stays as a backdrop.
-			if(autoExpand && !GateAnmation.isPlaying)
+			if(autoExpand && GateAnmation && !GateAnmation.isPlaying)
 			{
 				Vector3 newPos = GateRendererDown.transform.position;
 				newPos.z = 10.0f;

@@ -103,6 +103,12 @@ public class PlayerReflectionBullet : Bullet {
 	void PlayerRespawned() {
 		Reset();
 	}
+
+	void OnDestroy() {
+		if (resetPosOnPlayerDeath && Globals.player) {
+			Globals.player.GetComponent<MyCharacterController>().Respawned -= PlayerRespawned;
+		}
+	}
 	// Use this for initialization
 	void Awake () {
 		worldBallSpeed = 7f;

@@ -263,6 +263,23 @@ public class KeysTests
 	}
 
 	[Fact]
+	public void AutoExpandingSphereWithoutAGateAnimationChargesAndExpands()
+	{
+		MakeKey(new Vector3(3, 0, 0));
+		BeatLayerSwitch gate = MakeGate(6, 1);
+		gate.colorSphere.GateAnmation = null;
+		gate.colorSphere.autoExpand = true;
+		List<string> events = gate.GetComponent<PlayMakerFSM>().Fsm.events;
+		Walk(1);
+		StepUntil(() => events.Count > 0);
+		Walk(0);
+		StepUntil(() => events.Count == 3);
+		Host.Step(100);
+		Assert.Equal("_StartBeat", events[2]);
+		Assert.True(gate.colorSphere.GetCurrentRadius() > 5);
+	}
+
+	[Fact]
 	public void BeatTargetsMoveAFreeKeyAndCycleTheirTargets()
 	{
 		Key key = MakeKey(new Vector3(10, 3, 0));
