@@ -126,6 +126,8 @@ public class Level1Boss : GroundbasedController, IBulletOwner {
 		        fsm.Fsm.Event("_WeakPointHit");
 	        }
 			weakPointActive = false;
+			// A recovery already flagged by the stun would otherwise end the damage on the beat.
+			recoverOnNextBeat = false;
 		}
 	}
 

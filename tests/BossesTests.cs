@@ -132,6 +132,20 @@ public class BossesTests
 		Assert.True(boss == null);
 	}
 
+	[Fact]
+	public void FirstBossHitAfterItsStunRanOutButBeforeTheRecoveryBeatStaysDamaged()
+	{
+		Level1Boss boss = FirstBoss();
+		boss.StartBoss();
+		StepToBeat(0);
+		boss.WallHit();
+		Host.Step(152);
+		Assert.DoesNotContain("_Recovered", Events(boss));
+		boss.WeakspotHit();
+		Host.Step(10);
+		Assert.DoesNotContain("_Recovered", Events(boss));
+	}
+
 	/// A cube of the first boss fight above the player, for the weapon's beam to hit.
 	static BossCube8 Cube(bool started)
 	{
