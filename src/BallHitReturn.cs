@@ -43,7 +43,7 @@ public class BallHitReturn : MonoBehaviour, IBulletReceiver
 	{
 		PlayerReflectionBullet ball = bullet as PlayerReflectionBullet;
 		
-		if (CorrectBallType(ball))
+		if (ball && CorrectBallType(ball))
 		{
 			// Subscribes once per ball, so a ball that hits again does not send _BallReturned
 			// twice.

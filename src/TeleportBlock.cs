@@ -79,7 +79,7 @@ public class TeleportBlock : MonoBehaviour
 
         float l = diff.magnitude;
 
-        if (l < (source.maxDistance + 15f))
+        if (source && l < (source.maxDistance + 15f))
         {
             source.Play();
         }

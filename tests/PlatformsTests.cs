@@ -154,7 +154,7 @@ public class PlatformsTests
 		TeleportBlock teleport = block.AddComponent<TeleportBlock>();
 		teleport.target = Point(20, 5);
 		teleport.moverObject = Seen("Marker");
-		teleport.teleportBeatSoundPrefab = SoundPrefab();
+		// No beat sound: the block teleports without one.
 		teleport.teleportStartSoundPrefab = SoundPrefab();
 		MyCharacterController player = Scenes.Player(new Vector3(0, 1.01f, 0));
 		Renderer frame = Visual(player);
