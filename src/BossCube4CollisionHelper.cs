@@ -25,9 +25,9 @@ public class BossCube4CollisionHelper : MonoBehaviour, IWeaponLaserReceiver
 	
 	public void LaserHit(Weapon laser)
 	{
-		// This forwards to the cube that last evolved; before any cube evolves, cubeToTrack is not
-		// set.
-		cubeToTrack.LaserHit(laser);
+		// This forwards to the cube that last evolved; before any cube evolves there is none to hit.
+		if (cubeToTrack)
+			cubeToTrack.LaserHit(laser);
 	}
 	
 	private void OnBossCubeEvolved(BossCube4 cube)

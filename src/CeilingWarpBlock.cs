@@ -193,8 +193,8 @@ public class CeilingWarpBlock : MonoBehaviour {
 			PerformJump();
 		}
 		else { 
-			if (jumpSoundSuccess) {
-				PlaySound(jumpSoundSuccess);	
+			if (jumpSoundFailure) {
+				PlaySound(jumpSoundFailure);	
 			}
 		}
 		

@@ -221,6 +221,10 @@ public class FlyScrolling : MonoBehaviour {
 					player.visualPlayer.GetComponent<VisualShapes>().SetFlyRotationActive(false);
 			}
 		}
+		else
+		{
+			this.flyRotationActiveTimer = 0;
+		}
 	
 		if (!this.scrollingActive)
 			return;

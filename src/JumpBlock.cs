@@ -190,8 +190,8 @@ public class JumpBlock : MonoBehaviour {
 	}
 	
 	public void TurnOn() {
-		// The success sound plays whether or not the player is on the pad; only the jump depends
-		// on contact.
+		// With the player on the pad the success sound plays and he jumps; without him the failure
+		// sound plays.
 		if(playerCollidersInside > 0) { // player is touching block
 			if(jumpSoundSuccess)
 				PlaySound(jumpSoundSuccess);
@@ -199,8 +199,8 @@ public class JumpBlock : MonoBehaviour {
 			PerformJump();
 		}
 		else {
-			if(jumpSoundSuccess)
-				PlaySound(jumpSoundSuccess);
+			if(jumpSoundFailure)
+				PlaySound(jumpSoundFailure);
 		}
 		
 		beatColorTimer = 1;

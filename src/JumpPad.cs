@@ -83,7 +83,9 @@ public class JumpPad : MonoBehaviour
         if (collider.attachedRigidbody && collider.attachedRigidbody.GetComponent<MyCharacterController>())
         {
             playerCollidersInside--;
-            UpdateState();
+            // Only the last collider leaving counts; dropping from 2 to 1 is no new entry.
+            if (playerCollidersInside == 0)
+                UpdateState();
         }
     }
 }

@@ -188,7 +188,8 @@ public class LaserChaseBoss : MonoBehaviour
     {
         damagedTimer -= Time.deltaTime;
         UpdateMovement(transform.position, 0);
-        // Color goes from startColor to red as the timer falls from 3 to 0.
+        // Color flashes red on the hit and fades back to startColor as the timer falls from 3 to 0,
+        // as on the hover boss.
         float lerp = Mathf.InverseLerp(damageTime, 0, damagedTimer);
         collision.renderer.material.color = Color.Lerp(startColor, Color.red, 1.0F - lerp);
         if (damagedTimer <= 0)

@@ -95,8 +95,8 @@ public class MoveTo : MonoBehaviour
 		// faster or slower.
 		Vector3 difference = objectToMove.transform.position - t.transform.position;
 		
-		// A distance of 6 at speed 3 takes 2 seconds; a zero distance gives 0/0, but the Min still
-		// clamps to 1.
+		// A distance of 6 at speed 3 takes 2 seconds; a zero distance takes no time, and UpdateMove
+		// puts the object on the target at once.
 		timeToReachTarget = difference.magnitude / moveSpeed;
 		
 		timer = 0;
@@ -114,7 +114,7 @@ public class MoveTo : MonoBehaviour
 		// Uses beat time, so the motion follows the music tempo rather than the frame time.
 		timer += Globals.beatMaster.deltaTime;
 		
-		Vector3 lerpedPos = Vector3.Lerp( startPos, target, Mathf.Min( 1, timer / timeToReachTarget) );
+		Vector3 lerpedPos = Vector3.Lerp( startPos, target, timeToReachTarget > 0 ? Mathf.Min( 1, timer / timeToReachTarget) : 1 );
 		// A rigidbody goes through MovePosition so physics contacts stay consistent.
 		if( objectToMove.rigidbody )
         {

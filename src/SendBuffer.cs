@@ -21,7 +21,8 @@ public class SendBuffer : MonoBehaviour
 	{
         int bufferLength, numBuffers;
 		AudioSettings.GetDSPBufferSize(out bufferLength, out numBuffers);
-		// Sized for one DSP block of stereo, to match what the filter callback receives.
+		// Sized for one DSP block of stereo; the filter callback resizes it to the block it receives
+		// when the output has more channels.
 		buffer = new float[bufferLength * channelCount];
 	}
 
@@ -29,6 +30,9 @@ public class SendBuffer : MonoBehaviour
 	// Audio Callback
 	void OnAudioFilterRead( float[] data, int channels )
 	{
+		if( buffer.Length != data.Length )
+			buffer = new float[data.Length];
+
 		for( int i = 0, lengh = data.Length; i < lengh; ++i )
 		{
 			buffer[i] = data[i];

@@ -148,7 +148,7 @@ public class Swapper : MonoBehaviour
             
             otherSwapper.GetComponent<Swapper>().animationObject[otherSwapper.GetComponent<Swapper>().animationObject.clip.name].speed = 0f;
             // Scrubs the partner's frozen animation by hand for as long as the swap runs.
-            otherSwapper.GetComponent<Swapper>().animationObject[otherSwapper.GetComponent<Swapper>().animationObject.clip.name].time = (1f - 0.385f * ( swapTime-timer/swapTime));
+            otherSwapper.GetComponent<Swapper>().animationObject[otherSwapper.GetComponent<Swapper>().animationObject.clip.name].time = (1f - 0.385f * ((swapTime - timer) / swapTime));
         }
         else
         {

@@ -164,6 +164,8 @@ public class TitleScreenOLD : MonoBehaviour {
 	float disableSignTimer;
 	void ReadyToStartState()
 	{
+		UpdateBackgroundBlink();
+		
 		blinkTimer += Time.deltaTime;
 		if(blinkTimer >= 0.15f)
 		{
@@ -184,6 +186,8 @@ public class TitleScreenOLD : MonoBehaviour {
 	
 	void StartPressedState()
 	{
+		UpdateBackgroundBlink();
+		
 		blinkTimer += Time.deltaTime;
 		
 		disableSignTimer += Time.deltaTime;
