@@ -56,7 +56,7 @@ public class BeatBeamer : MonoBehaviour {
 			// nothing.
 			if (beatIndex == 12 && warpCount >= warpBeatIDs.Count) {
 				Attack ();
-			} else if (warpBeatIDs.Contains(beatIndex) && warpCount <= warpBeatIDs.Count) {
+			} else if (warpBeatIDs.Contains(beatIndex) && warpCount < warpBeatIDs.Count) {
 				Warp ();
 			}
 		}

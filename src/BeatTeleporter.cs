@@ -156,6 +156,7 @@ public class BeatTeleporter : MonoBehaviour
 	{
 		playerActivated = true;
 		teleportCounter = teleportCount;
+		blinkCount = 0;
 	}
 	
 	void OnTriggerEnter(Collider coll)

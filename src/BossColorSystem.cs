@@ -10,6 +10,7 @@ public class BossColorSystem : MonoBehaviour {
 	private List<List<ColorChange>> colorLists = new List<List<ColorChange>>();
 	
 	private int hitCount = 0;
+	private int previousHitCount = 0;
 	private int frameSwapCount = 0;
 	private bool colorChangeActive = false;
 	
@@ -58,6 +59,7 @@ public class BossColorSystem : MonoBehaviour {
 	
 	private void BossHit(BossCube cube)
 	{
+		previousHitCount = hitCount;
 		hitCount++;
 		frameSwapCount = 0;
 		colorChangeActive = true;
@@ -126,7 +128,7 @@ public class BossColorSystem : MonoBehaviour {
 			}
 			else if(frameSwapCount == 1 || frameSwapCount == 3 || frameSwapCount == 5)
 			{
-				UpdateColor(hitCount-1);
+				UpdateColor(previousHitCount);
 			}
 			
 			frameSwapCount++;

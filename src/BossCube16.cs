@@ -94,6 +94,7 @@ public class BossCube16 : BossCube {
 			GameObject newBullet = bulletCollection.GetNextInactiveBullet().gameObject;
 			newBullet.transform.position = transform.position;
 			newBullet.GetComponent<BulletBossBullet>().InitializeBullet(dir);
+			newBullet.GetComponent<BulletBossBullet>().bulletRemoved -= BulletRemoved;
 			newBullet.GetComponent<BulletBossBullet>().bulletRemoved += BulletRemoved;
 			activeBullets.Add(newBullet.GetComponent<BulletBossBullet>());
 		}

@@ -108,36 +108,42 @@ public class BossCube4 : BossCube
 		newBullet = bulletCollection.GetNextInactiveBullet().gameObject;
 		newBullet.transform.position = transform.position;
 		newBullet.GetComponent<BulletBossBullet>().InitializeBullet(new Vector3(-1, -1, 0).normalized);
+		newBullet.GetComponent<BulletBossBullet>().bulletRemoved -= BulletRemoved;
 		newBullet.GetComponent<BulletBossBullet>().bulletRemoved += BulletRemoved;
 		activeBullets.Add(newBullet.GetComponent<BulletBossBullet>());
 	
 		newBullet = bulletCollection.GetNextInactiveBullet().gameObject;
 		newBullet.transform.position = transform.position;
 		newBullet.GetComponent<BulletBossBullet>().InitializeBullet(new Vector3(0, -1, 0).normalized);
+		newBullet.GetComponent<BulletBossBullet>().bulletRemoved -= BulletRemoved;
 		newBullet.GetComponent<BulletBossBullet>().bulletRemoved += BulletRemoved;
 		activeBullets.Add(newBullet.GetComponent<BulletBossBullet>());
 	
 		newBullet = bulletCollection.GetNextInactiveBullet().gameObject;
 		newBullet.transform.position = transform.position;
 		newBullet.GetComponent<BulletBossBullet>().InitializeBullet(new Vector3(1, -1, 0).normalized);
+		newBullet.GetComponent<BulletBossBullet>().bulletRemoved -= BulletRemoved;
 		newBullet.GetComponent<BulletBossBullet>().bulletRemoved += BulletRemoved;
 		activeBullets.Add(newBullet.GetComponent<BulletBossBullet>());
 		
 		newBullet = bulletCollection.GetNextInactiveBullet().gameObject;
 		newBullet.transform.position = transform.position;
 		newBullet.GetComponent<BulletBossBullet>().InitializeBullet(new Vector3(-1, 1, 0).normalized);
+		newBullet.GetComponent<BulletBossBullet>().bulletRemoved -= BulletRemoved;
 		newBullet.GetComponent<BulletBossBullet>().bulletRemoved += BulletRemoved;
 		activeBullets.Add(newBullet.GetComponent<BulletBossBullet>());
 		
 		newBullet = bulletCollection.GetNextInactiveBullet().gameObject;
 		newBullet.transform.position = transform.position;
 		newBullet.GetComponent<BulletBossBullet>().InitializeBullet(new Vector3(0, 1, 0).normalized);
+		newBullet.GetComponent<BulletBossBullet>().bulletRemoved -= BulletRemoved;
 		newBullet.GetComponent<BulletBossBullet>().bulletRemoved += BulletRemoved;
 		activeBullets.Add(newBullet.GetComponent<BulletBossBullet>());
 		
 		newBullet = bulletCollection.GetNextInactiveBullet().gameObject;
 		newBullet.transform.position = transform.position;
 		newBullet.GetComponent<BulletBossBullet>().InitializeBullet(new Vector3(1, 1, 0).normalized);
+		newBullet.GetComponent<BulletBossBullet>().bulletRemoved -= BulletRemoved;
 		newBullet.GetComponent<BulletBossBullet>().bulletRemoved += BulletRemoved;
 		activeBullets.Add(newBullet.GetComponent<BulletBossBullet>());
 	}
@@ -316,12 +322,14 @@ public class BossCube4 : BossCube
 		GameObject newBullet = bulletCollection.GetNextInactiveBullet().gameObject;
 		newBullet.transform.position = transform.position;
 		newBullet.GetComponent<BulletBossBullet>().InitializeBullet(new Vector3(-1, -1, 0).normalized);
+		newBullet.GetComponent<BulletBossBullet>().bulletRemoved -= BulletRemoved;
 		newBullet.GetComponent<BulletBossBullet>().bulletRemoved += BulletRemoved;
 		activeBullets.Add(newBullet.GetComponent<BulletBossBullet>());
 	
 		newBullet = bulletCollection.GetNextInactiveBullet().gameObject;
 		newBullet.transform.position = transform.position;
 		newBullet.GetComponent<BulletBossBullet>().InitializeBullet(new Vector3(1, -1, 0).normalized);
+		newBullet.GetComponent<BulletBossBullet>().bulletRemoved -= BulletRemoved;
 		newBullet.GetComponent<BulletBossBullet>().bulletRemoved += BulletRemoved;
 		activeBullets.Add(newBullet.GetComponent<BulletBossBullet>());
 	}

@@ -120,8 +120,9 @@ public class BossCube8 : BossCube
            GameObject go = bulletCollection.GetNextInactiveBullet().gameObject;
            go.transform.position = transform.position;
            go.GetComponent<BulletBossBullet>().InitializeBullet(a);
-           // A pooled bullet reused later gets this handler added again, so BulletRemoved may run
-           // more than once for it; Remove on a missing item does nothing.
+           // A pooled bullet reused later keeps the handler of its last use, so it is taken off
+           // before it is added again.
+           go.GetComponent<BulletBossBullet>().bulletRemoved -= BulletRemoved;
            go.GetComponent<BulletBossBullet>().bulletRemoved += BulletRemoved;
 
            activeBullets.Add(go.GetComponent<BulletBossBullet>());

@@ -40,6 +40,8 @@ public class GlobalAudioDeathDownSample : AudioDeathMod
 
 	public override void StartDeathMod ()
 	{
+			// A new death stops a fade-back still running from the last one.
+			fadeBackToNormal = false;
 			downsample = 1 + (int) (downsampleValue * downSampleScale);
 	}
 	
@@ -67,10 +69,12 @@ public class GlobalAudioDeathDownSample : AudioDeathMod
 			// count.
 			for( int i = 0; i < data.Length; i+= 2 )
 			{
-				// Holds the sample at the start of each block of downsample samples, which gives a
+				// Holds the stereo pair at the start of each block of downsample samples (the start
+				// rounded down to an even index, so left and right stay apart), which gives a
 				// stepped, lower-rate sound.
-				data[i] = data[i/downsample*downsample];
-				data[i+1] = data[i/downsample*downsample+1];
+				int blockStart = (i/downsample*downsample) & ~1;
+				data[i] = data[blockStart];
+				data[i+1] = data[blockStart+1];
 				
 			}
 

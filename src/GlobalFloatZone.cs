@@ -16,6 +16,7 @@ public class GlobalFloatZone : MonoBehaviour, IFloatPlayer {
   public float floatSpeed = 6.0f;
   private float startOffsetY;
   private float floatTargetY;
+  private float floatStartY;
   private bool isSoonOff;
   private bool terminated;
 	private float timeSinceFloatTargetChange;
@@ -38,6 +39,7 @@ public class GlobalFloatZone : MonoBehaviour, IFloatPlayer {
     startOffsetY = key.floatOffset.y;
 
 		floatTargetY = startOffsetY;
+		floatStartY = startOffsetY;
 	}
 	
   void OnSoonOffBeat()
@@ -82,6 +84,7 @@ public class GlobalFloatZone : MonoBehaviour, IFloatPlayer {
 		// Example: with a start offset of 1, the target becomes -0.6, so the key floats below the
 		// player while the zone is on.
 		floatTargetY = -startOffsetY * 0.6f;
+		floatStartY = key.floatOffset.y;
 		timeSinceFloatTargetChange = 0;
 		
     isOn = true;
@@ -97,6 +100,7 @@ public class GlobalFloatZone : MonoBehaviour, IFloatPlayer {
     isSoonOff = false;
 
 		floatTargetY = startOffsetY;
+		floatStartY = key.floatOffset.y;
 		timeSinceFloatTargetChange = 0;
 		
     isOn = false;
@@ -107,9 +111,9 @@ public class GlobalFloatZone : MonoBehaviour, IFloatPlayer {
 	void Update () {
     timeSinceFloatTargetChange += Time.deltaTime;
 
-    // The lerp runs from the mirrored target to the target and reaches it after about 1.43 s (t *
-    // 0.7 = 1).
-    key.floatOffset.y = Mathf.Lerp(-floatTargetY, floatTargetY, timeSinceFloatTargetChange * 0.7f);
+    // The lerp runs from the offset at the last change to the target and reaches it after about
+    // 1.43 s (t * 0.7 = 1).
+    key.floatOffset.y = Mathf.Lerp(floatStartY, floatTargetY, timeSinceFloatTargetChange * 0.7f);
 	}
 
   public float GetFloatSpeed()

@@ -99,6 +99,7 @@ public class LaserHoverBoss : MonoBehaviour
             weakPointLeft.renderer.material.color = weakPointStartColor;
             weakPointRight.renderer.material.color = weakPointStartColor;
             myState = MyState.ChasePlayer;
+            waitForBeat = false;
             collision.renderer.material.color = startColor;
             // Resets to 1, the value after the first released hit, so a respawn never returns to
             // the first round.

@@ -51,8 +51,9 @@ public class VideoEditor : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		// Restarts from the first edit without resetting currentEditIndex.
+		// Restarts the chain from the first edit.
 		if (Input.GetKeyDown(KeyCode.T)) {
+			currentEditIndex=0;
 			edits[0].MakeActiveEdit();
 		}
 	}
