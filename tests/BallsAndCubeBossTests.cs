@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// J13 (reflection balls and switches) and J15 (the cube boss and its bullets).
+/// Reflection balls and switches, and the cube boss and its bullets.
 public class BallsAndCubeBossTests
 {
 	public BallsAndCubeBossTests()

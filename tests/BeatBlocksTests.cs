@@ -3,7 +3,7 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 using Xunit;
 
-/// J10 beat blocks and pads, J12 hazards: the real blocks on the real beat clock and player.
+/// Beat blocks and pads, hazards: the real blocks on the real beat clock and player.
 public class BeatBlocksTests
 {
 	MyCharacterController player;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// The first boss (J14), the tunnel boss (J17) and the laser bosses (J18), on the real player,
+/// The first boss, the tunnel boss and the laser bosses, on the real player,
 /// beat clock and physics. PlayMaker FSMs only record events here, so the tests make the calls
 /// the bosses' FSMs make (StartBoss, WeakPointReleased ...).
 public class BossesTests
@@ -70,7 +70,7 @@ public class BossesTests
 		return c.GetComponent<PlayMakerFSM>().Fsm.events;
 	}
 
-	// J14: the first boss
+	// The first boss
 
 	/// The ground boss on the floor at x 0; its parts are one body.
 	static Level1Boss FirstBoss()
@@ -246,7 +246,7 @@ public class BossesTests
 		Assert.True(!bossLoop.audio.isPlaying && endLoop.audio.isPlaying);
 	}
 
-	// J17: the tunnel boss
+	// The tunnel boss
 
 	/// The evil block of the tunnel's end, rising from below the tunnel (y -4 to 4, x -7 to 7).
 	static TunnelBossEvilBlock EvilBlock()
@@ -536,7 +536,7 @@ public class BossesTests
 		Assert.True(evil.transform.position.y > -3);
 	}
 
-	// J18: the laser bosses
+	// The laser bosses
 
 	LaserHoverBoss HoverBoss()
 	{

@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// J6 death and respawn, J5 the player's looks and sounds, on a small level run frame by frame.
+/// Death and respawn, the player's looks and sounds, on a small level run frame by frame.
 public class DeathTests
 {
 	MyCharacterController player;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// Title, menu and progress (J19): the hub's keys pick the level its gate loads, clears raise the
+/// Title, menu and progress: the hub's keys pick the level its gate loads, clears raise the
 /// saved progress.
 public class MenuTests
 {

@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// The sphere boss (J16): the player's weapon starts each part on the initial cube, the core's
+/// The sphere boss: the player's weapon starts each part on the initial cube, the core's
 /// beam, aimed with the stick, clears the pattern's cubes.
 public class SphereBossTests
 {
