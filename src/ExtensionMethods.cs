@@ -16,7 +16,7 @@ public static class ExtensionMethods
 		if (transform.parent == null)
 		{
 			Debug.LogWarning("Unable to find component [" + typeof(T).Name + "] in parents: ");
-			return (T)((object)null);
+			return null;
 		}
 		return transform.parent.GetComponentInParents<T>();
 	}

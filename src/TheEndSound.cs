@@ -20,7 +20,7 @@ public class TheEndSound : MonoBehaviour
 		levelID = Application.loadedLevel;
 
 		// Held statically so other scripts can query or stop the sound without a reference.
-		endAudio = (AudioSource)this.audio;
+		endAudio = this.audio;
 	}
 	
 	public static void StopEndSound()
