@@ -140,14 +140,14 @@ public class BossRotaterBGCube : MonoBehaviour {
         }
 
         float frac = Mathf.InverseLerp(delay, delay + rotationTime, stateTimer);
-        float gooi = 1.0f;
+        float fadeIn = 1.0f;
         // In the final rotation the fade-in curve scales the curved fraction; without
         // useAnimationCurve it has no effect.
         if (finalRotationActive) {
-            gooi = theEndFadeInCurve.Evaluate(frac);
+            fadeIn = theEndFadeInCurve.Evaluate(frac);
         }
         if (useAnimationCurve) {
-            frac = rotationCurve.Evaluate(frac) * gooi; 
+            frac = rotationCurve.Evaluate(frac) * fadeIn; 
         }
 
         Vector3 currEuler = transform.localRotation.eulerAngles;

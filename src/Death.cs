@@ -67,8 +67,7 @@ public class Death : MonoBehaviour
 			this.timer = this.timeUntilRespawn;
 			for (int i = 0; i < this.mods.Count; i++)
 			{
-				AudioDeathMod audioDeathMod = this.mods[i];
-				audioDeathMod.StartDeathMod();
+				this.mods[i].StartDeathMod();
 			}
 			// Once the camera is mirrored, FixedUpdate runs MirrorDeathUpdate instead, and the
 			// normal respawn never happens.
@@ -112,12 +111,11 @@ public class Death : MonoBehaviour
 			Globals.colorChangeSystem.UpdateDeathValue(Mathf.InverseLerp(this.timeUntilRespawn, 0f, this.timer) * 80f);
 			for (int j = 0; j < this.mods.Count; j++)
 			{
-				AudioDeathMod audioDeathMod = this.mods[j];
-				audioDeathMod.UpdateDeathMod(Mathf.InverseLerp(this.timeUntilRespawn, 0f, this.timer));
+				this.mods[j].UpdateDeathMod(Mathf.InverseLerp(this.timeUntilRespawn, 0f, this.timer));
 			}
-			MyCharacterController component = Globals.player.GetComponent<MyCharacterController>();
-			component.SetVisible(false);
-			component.SetAlpha(0f);
+			MyCharacterController player = Globals.player.GetComponent<MyCharacterController>();
+			player.SetVisible(false);
+			player.SetAlpha(0f);
 			// This flag is set and then cleared in the block below during the same step.
 			if (this.timer <= 0f)
 			{
@@ -130,26 +128,25 @@ public class Death : MonoBehaviour
 				// Moves the camera to the spawn point plus its current offset, keeping z. The
 				// camera is then paused until the second phase ends.
 				Vector3 position = Globals.Camera.transform.position;
-				Vector3 vector = this.spawnPos;
+				Vector3 cameraSpawnPos = this.spawnPos;
 				if (Globals.levelsManager.GetSavepoint().spawnPlayerOnGround)
 				{
-					vector = component.GetProperGroundSpawnPos(this.spawnPos, true);
+					cameraSpawnPos = player.GetProperGroundSpawnPos(this.spawnPos, true);
 				}
-				position.x = vector.x + Globals.Camera.GetComponent<CameraScript>().GetCurrentOffset().x;
-				position.y = vector.y + Globals.Camera.GetComponent<CameraScript>().GetCurrentOffset().y;
+				position.x = cameraSpawnPos.x + Globals.Camera.GetComponent<CameraScript>().GetCurrentOffset().x;
+				position.y = cameraSpawnPos.y + Globals.Camera.GetComponent<CameraScript>().GetCurrentOffset().y;
 				Globals.Camera.transform.position = position;
 				Globals.Camera.GetComponent<CameraScript>().Pause();
 				// Only the camera uses the ground-adjusted position. The character gets the raw
 				// spawnPos plus the flag.
-				component.RespawnPlayerCharacter(this.spawnPos, Globals.levelsManager.GetSavepoint().spawnPlayerOnGround);
-				component.SetVisible(false);
-				component.SetAlpha(0f);
+				player.RespawnPlayerCharacter(this.spawnPos, Globals.levelsManager.GetSavepoint().spawnPlayerOnGround);
+				player.SetVisible(false);
+				player.SetAlpha(0f);
 				this.deathActive = false;
 				this.respawnCharacterActive = true;
 				for (int k = 0; k < this.mods.Count; k++)
 				{
-					AudioDeathMod audioDeathMod2 = this.mods[k];
-					audioDeathMod2.EndDeathMod();
+					this.mods[k].EndDeathMod();
 				}
 				// Refilled for the respawn phase.
 				this.timer = this.timeUntilRespawn;
@@ -165,13 +162,12 @@ public class Death : MonoBehaviour
 			{
 				for (int l = 0; l < this.mods.Count; l++)
 				{
-					AudioDeathMod audioDeathMod3 = this.mods[l];
-					audioDeathMod3.EndDeathModFinished();
+					this.mods[l].EndDeathModFinished();
 				}
-				MyCharacterController component2 = Globals.player.GetComponent<MyCharacterController>();
-				component2.ResumeAfterDeath();
-				component2.SetVisible(true);
-				component2.SetAlpha(1f);
+				MyCharacterController player = Globals.player.GetComponent<MyCharacterController>();
+				player.ResumeAfterDeath();
+				player.SetVisible(true);
+				player.SetAlpha(1f);
 				Globals.Camera.GetComponent<CameraScript>().Resume();
 				this.respawnCharacterActive = false;
 			}
@@ -189,21 +185,20 @@ public class Death : MonoBehaviour
 			this.timer -= Time.deltaTime * 1.5f;
 			for (int j = 0; j < this.mods.Count; j++)
 			{
-				AudioDeathMod audioDeathMod = this.mods[j];
-				audioDeathMod.UpdateDeathMod(Mathf.InverseLerp(this.timeUntilRespawn, 0f, this.timer));
+				this.mods[j].UpdateDeathMod(Mathf.InverseLerp(this.timeUntilRespawn, 0f, this.timer));
 			}
-			MyCharacterController component = Globals.player.GetComponent<MyCharacterController>();
+			MyCharacterController player = Globals.player.GetComponent<MyCharacterController>();
 			// t is clamped, so the scale stays 1 until the timer falls below timeUntilRespawn -
 			// 0.01.
 			float t = Mathf.InverseLerp(this.timeUntilRespawn - 0.01f, 0f, this.timer);
-			component.visualPlayer.SetColor(Color.white, 1f);
-			Vector3 localScale = component.transform.localScale;
+			player.visualPlayer.SetColor(Color.white, 1f);
+			Vector3 localScale = player.transform.localScale;
 			localScale.x = Mathf.Lerp(1f, 100f, t);
 			localScale.y = Mathf.Lerp(1f, 100f, t);
-			component.transform.localScale = localScale;
-			Vector3 position = component.visualPlayer.transform.position;
+			player.transform.localScale = localScale;
+			Vector3 position = player.visualPlayer.transform.position;
 			position.z = Globals.Camera.transform.position.z + 11f;
-			component.visualPlayer.transform.position = position;
+			player.visualPlayer.transform.position = position;
 			if (this.timer <= -1f)
 			{
 				Application.LoadLevel("Level_Menu");

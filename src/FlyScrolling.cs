@@ -127,11 +127,11 @@ public class FlyScrolling : MonoBehaviour {
 		// cache the movementspeed so that we know it when we exit the zone
 		this.standardMoveSpeed = Globals.player.GetComponent<MyCharacterController>().movementSpeed;
 		
-		MyCharacterController yolo = Globals.player.GetComponent<MyCharacterController>();
+		MyCharacterController player = Globals.player.GetComponent<MyCharacterController>();
 		// A third faster while in the zone, e.g. 6 becomes 7.98.
-		yolo.movementSpeed = this.standardMoveSpeed*1.33f;
+		player.movementSpeed = this.standardMoveSpeed*1.33f;
 		
-		yolo.visualPlayer.GetComponent<VisualShapes>().SetFlyRotationActive(true);
+		player.visualPlayer.GetComponent<VisualShapes>().SetFlyRotationActive(true);
 		
 		Globals.Camera.GetComponent<CameraScript>().SetXAxisLock(true);
 		cameraLocked = true;

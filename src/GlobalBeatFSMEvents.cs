@@ -4,19 +4,19 @@ public class GlobalBeatFSMEvents : MonoBehaviour {
 
 	void OnBeat(int index)
 	{
-		bool offbeat = false;
+		bool isOnBeat = false;
 		float x = index * 0.5f;
 		// True on even indices, so even indices send "_OnBeat" and odd ones send "_OffBeat". Every
 		// beat also sends "_OnBeat" followed by its index.
 		if(x - Mathf.FloorToInt(x) == 0)
 		{
-			offbeat = true;
+			isOnBeat = true;
 		}
 
-		PlayMakerFSM[] components = GetComponents<PlayMakerFSM>();
-		foreach(PlayMakerFSM c in components)
+		PlayMakerFSM[] fsms = GetComponents<PlayMakerFSM>();
+		foreach(PlayMakerFSM c in fsms)
 		{
-			if(offbeat)
+			if(isOnBeat)
 				c.Fsm.Event("_OnBeat");
 			else
 				c.Fsm.Event("_OffBeat");

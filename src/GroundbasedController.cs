@@ -47,32 +47,32 @@ public abstract class GroundbasedController : MonoBehaviour
 		for (int i = 0; i < contacts.Length; i++)
 		{
 			ContactPoint contactPoint = contacts[i];
-			float num = Vector3.Dot(contactPoint.normal, Vector3.up);
+			float upDot = Vector3.Dot(contactPoint.normal, Vector3.up);
 			// A dot above 0.5 means the normal is within 60 degrees of up. The ceiling and wall
 			// tests use 0.25, about 75 degrees.
-			if (num > 0.5f)
+			if (upDot > 0.5f)
 			{
 				this.noOfGroundCollisions++;
 				if (contactPoint.otherCollider.GetComponent<Rigidbody>())
 				{
-					bool flag = false;
+					bool alreadyListed = false;
 					// Keeps each body listed once per step even when it has several contacts.
 					for (int j = 0; j < this.groundBodies.Count; j++)
 					{
-						Rigidbody rigidbody = this.groundBodies[j];
-						if (rigidbody == contactPoint.otherCollider.GetComponent<Rigidbody>())
+						Rigidbody groundBody = this.groundBodies[j];
+						if (groundBody == contactPoint.otherCollider.GetComponent<Rigidbody>())
 						{
-							flag = true;
+							alreadyListed = true;
 						}
 					}
-					if (!flag)
+					if (!alreadyListed)
 					{
 						this.groundBodies.Add(contactPoint.otherCollider.GetComponent<Rigidbody>());
 					}
 				}
-				if (num > this.bestDot)
+				if (upDot > this.bestDot)
 				{
-					this.bestDot = num;
+					this.bestDot = upDot;
 					this.bestGroundNormal = contactPoint.normal;
 				}
 			}
@@ -82,20 +82,20 @@ public abstract class GroundbasedController : MonoBehaviour
 			}
 			// Sits a quarter of the child collider's height below the transform. Side contacts
 			// within 0.25 of this level are not counted as walls.
-			float num2 = base.transform.position.y - this.height * 0.5f;
+			float wallCheckY = base.transform.position.y - this.height * 0.5f;
 			// A normal pointing right means the wall is on the left.
 			if (Vector3.Dot(contactPoint.normal, Vector3.right) > 0.25f)
 			{
-				float num3 = Mathf.Abs(num2 - contactPoint.point.y);
-				if (num3 > 0.25f)
+				float yDistance = Mathf.Abs(wallCheckY - contactPoint.point.y);
+				if (yDistance > 0.25f)
 				{
 					this.noOfLeftWallCollisions++;
 				}
 			}
 			if (Vector3.Dot(contactPoint.normal, Vector3.left) > 0.25f)
 			{
-				float num4 = Mathf.Abs(num2 - contactPoint.point.y);
-				if (num4 > 0.25f)
+				float yDistance = Mathf.Abs(wallCheckY - contactPoint.point.y);
+				if (yDistance > 0.25f)
 				{
 					this.noOfRightWallCollisions++;
 				}
@@ -132,40 +132,40 @@ public abstract class GroundbasedController : MonoBehaviour
 	/// </summary>
 	public Vector3 GetGroundVelocity()
 	{
-		Vector3 vector = Vector3.zero;
+		Vector3 velocitySum = Vector3.zero;
 		for (int i = 0; i < this.groundBodies.Count; i++)
 		{
-			Rigidbody rigidbody = this.groundBodies[i];
-			Mover component = rigidbody.GetComponent<Mover>();
-			if (component)
+			Rigidbody groundBody = this.groundBodies[i];
+			Mover mover = groundBody.GetComponent<Mover>();
+			if (mover)
 			{
-				IGroundVelocity groundVelocity = component as IGroundVelocity;
+				IGroundVelocity groundVelocity = mover as IGroundVelocity;
 				if (groundVelocity != null)
 				{
-					vector += groundVelocity.GetGroundVelocity();
+					velocitySum += groundVelocity.GetGroundVelocity();
 				}
 			}
 		}
-		return vector;
+		return velocitySum;
 	}
 
 	protected int GetGroundVelocityCount()
 	{
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < this.groundBodies.Count; i++)
 		{
-			Rigidbody rigidbody = this.groundBodies[i];
-			Mover component = rigidbody.GetComponent<Mover>();
-			if (component)
+			Rigidbody groundBody = this.groundBodies[i];
+			Mover mover = groundBody.GetComponent<Mover>();
+			if (mover)
 			{
-				IGroundVelocity groundVelocity = component as IGroundVelocity;
+				IGroundVelocity groundVelocity = mover as IGroundVelocity;
 				if (groundVelocity != null)
 				{
-					num++;
+					count++;
 				}
 			}
 		}
-		return num;
+		return count;
 	}
 
 	/// <summary>
@@ -174,15 +174,15 @@ public abstract class GroundbasedController : MonoBehaviour
 	/// </summary>
 	protected Vector3 GetForwardDir()
 	{
-		Vector3 b = default(Vector3);
-		b.x = -this.bestGroundNormal.y;
-		b.y = this.bestGroundNormal.x;
-		b.z = 0f;
-		Vector3 vector = -b;
-		if (Vector3.Dot(vector, Vector3.right) < 0f)
+		Vector3 perpendicular = default(Vector3);
+		perpendicular.x = -this.bestGroundNormal.y;
+		perpendicular.y = this.bestGroundNormal.x;
+		perpendicular.z = 0f;
+		Vector3 forward = -perpendicular;
+		if (Vector3.Dot(forward, Vector3.right) < 0f)
 		{
-			vector = -vector;
+			forward = -forward;
 		}
-		return vector;
+		return forward;
 	}
 }

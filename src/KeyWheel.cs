@@ -43,8 +43,8 @@ public class KeyWheel : MonoBehaviour {
 		// Captured before any beat moves the key, so hiding can always return it here.
 		keyStartPos = key.transform.position;
 
-		MyCharacterController hej = (MyCharacterController) Globals.player.GetComponent("MyCharacterController");
-		hej.Respawned += new MyCharacterController.PlayerKilledHandler(OnRespawned);
+		MyCharacterController player = (MyCharacterController) Globals.player.GetComponent("MyCharacterController");
+		player.Respawned += new MyCharacterController.PlayerKilledHandler(OnRespawned);
 
 		// Rotation stays off until the key is collected.
 		key.SetRotationActive(false);

@@ -124,15 +124,15 @@ public class Level1BossSound : MonoBehaviour {
         shootLeft.Mute();
         shootRight.Mute();
 
-        foreach (BossCube cube2 in leftcubes) {
-            if (!cube2.IsDamaged()) {
+        foreach (BossCube leftCube in leftcubes) {
+            if (!leftCube.IsDamaged()) {
                 shootLeft.UnMute();
                 break;
             }
         }
 
-        foreach (BossCube cube2 in rightcubes) {
-            if (!cube2.IsDamaged()) {
+        foreach (BossCube rightCube in rightcubes) {
+            if (!rightCube.IsDamaged()) {
                 shootRight.UnMute();
                 break;
             }

@@ -64,8 +64,8 @@ public class LevelSpawnEffects : MonoBehaviour
 				if(!beamStarted)
 				{
 					// Every PlayMakerFSM on this object gets the _StartSpawn event, once.
-					foreach(PlayMakerFSM current in GetComponents<PlayMakerFSM>())
-						current.Fsm.Event("_StartSpawn");
+					foreach(PlayMakerFSM fsm in GetComponents<PlayMakerFSM>())
+						fsm.Fsm.Event("_StartSpawn");
 					
 					beamStarted = true;
 				}

@@ -28,25 +28,25 @@ public static class MathUtils
 		vector2f b = v2;
 		a.Normalize();
 		b.Normalize();
-		float num = a * b;
+		float dot = a * b;
 		// Rounding can push the product of two unit vectors just past ±1, and Acos would then
 		// return NaN.
-		if ((double)num > 1.0)
+		if (dot > 1f)
 		{
-			num = 1f;
+			dot = 1f;
 		}
-		if ((double)num < -1.0)
+		if (dot < -1f)
 		{
-			num = -1f;
+			dot = -1f;
 		}
-		float num2 = Mathf.Acos(num);
+		float angle = Mathf.Acos(dot);
 		// The sign comes from the product with a turned 90 degrees counter-clockwise, as (-y, x).
-		float num3 = new vector2f(-a.y, a.x) * b;
-		if ((double)num3 < 0.0)
+		float side = new vector2f(-a.y, a.x) * b;
+		if (side < 0f)
 		{
-			num2 = -num2;
+			angle = -angle;
 		}
-		return num2;
+		return angle;
 	}
 
 	/// <summary>
@@ -55,9 +55,9 @@ public static class MathUtils
 	/// </summary>
 	public static float SignedAngleDif(float a, float b)
 	{
-		float num = (b - a) / 6.28318548f + 0.5f;
-		num -= Mathf.Floor(num);
-		return (num - 0.5f) * 6.28318548f;
+		float turns = (b - a) / 6.28318548f + 0.5f;
+		turns -= Mathf.Floor(turns);
+		return (turns - 0.5f) * 6.28318548f;
 	}
 
 	/// <summary>
@@ -65,8 +65,8 @@ public static class MathUtils
 	/// </summary>
 	public static float Ensure02pi(float angle)
 	{
-		float num = angle / 6.28318548f;
-		return (num - Mathf.Floor(num)) * 2f * 3.14159274f;
+		float turns = angle / 6.28318548f;
+		return (turns - Mathf.Floor(turns)) * 2f * Mathf.PI;
 	}
 
 	public static Vector3 XYPlaneIntersect(Ray ray, float zOffset)
@@ -123,11 +123,11 @@ public static class MathUtils
 	public static Quaternion QNormalize(Quaternion quat)
 	{
 		// A zero-length quaternion divides by zero and gives NaN components.
-		float num = MathUtils.QLength(quat);
-		quat.x /= num;
-		quat.y /= num;
-		quat.z /= num;
-		quat.w /= num;
+		float length = MathUtils.QLength(quat);
+		quat.x /= length;
+		quat.y /= length;
+		quat.z /= length;
+		quat.w /= length;
 		return quat;
 	}
 

@@ -32,9 +32,9 @@ public class PowerUp : MonoBehaviour {
 		
 		// Sound is a child object, so destroying the power-up also destroys the sound after its
 		// five-second wait.
-		GameObject obj = Instantiate(Resources.Load("Prefabs/Sounds/Player/PowerUp")) as GameObject;
-		obj.transform.parent = transform;
-		powerUpSound = obj.GetComponent<AudioSource>();
+		GameObject soundGo = Instantiate(Resources.Load("Prefabs/Sounds/Player/PowerUp")) as GameObject;
+		soundGo.transform.parent = transform;
+		powerUpSound = soundGo.GetComponent<AudioSource>();
 		powerUpSound.transform.position = transform.position;
 	}
 	

@@ -34,9 +34,9 @@ public class ScalerKey : MonoBehaviour {
 		key.keyCollectedEvent += OnKeyCollected;
 		key.keyUsedEvent += OnKeyUsed;
 
-		MyCharacterController hej = (MyCharacterController) Globals.player.GetComponent("MyCharacterController");
-		hej.Respawned += new MyCharacterController.PlayerKilledHandler(OnRespawned);
-		hej.Killed += new MyCharacterController.PlayerKilledHandler(OnKilled);
+		MyCharacterController player = (MyCharacterController) Globals.player.GetComponent("MyCharacterController");
+		player.Respawned += new MyCharacterController.PlayerKilledHandler(OnRespawned);
+		player.Killed += new MyCharacterController.PlayerKilledHandler(OnKilled);
 
 		currentUpPos = transform.position;
 

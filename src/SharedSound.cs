@@ -48,12 +48,12 @@ public class SharedSound : MonoBehaviour
 
 		for( int i = 0; i < objects.Count; i++ )
 		{
-			SharedSoundEmitter obj = objects[i];
+			SharedSoundEmitter emitter = objects[i];
 
-			if( !obj.GetEmitterActive() )
+			if( !emitter.GetEmitterActive() )
 				continue;
 		
-			float distFromCamera = (listeningSource - obj.transform.position).magnitude;
+			float distFromCamera = (listeningSource - emitter.transform.position).magnitude;
 			
 			// With the defaults, 10 or closer gives 1, 50 or farther gives 0, and 30 gives 0.5.
 			float thisVolume = Mathf.InverseLerp( maxDistance, minDistance, distFromCamera );
@@ -62,8 +62,8 @@ public class SharedSound : MonoBehaviour
 			{
 				// Each side takes the loudest emitter's contribution; the pan goes fully to one
 				// side only past panWidth.
-				rightVolume = Mathf.Max( rightVolume, Mathf.InverseLerp( listeningSource.x - panWidth, listeningSource.x, obj.transform.position.x ) * thisVolume ) ;
-				leftVolume = Mathf.Max( leftVolume, Mathf.InverseLerp( listeningSource.x + panWidth, listeningSource.x, obj.transform.position.x ) * thisVolume ) ;
+				rightVolume = Mathf.Max( rightVolume, Mathf.InverseLerp( listeningSource.x - panWidth, listeningSource.x, emitter.transform.position.x ) * thisVolume ) ;
+				leftVolume = Mathf.Max( leftVolume, Mathf.InverseLerp( listeningSource.x + panWidth, listeningSource.x, emitter.transform.position.x ) * thisVolume ) ;
 			}
 			
 			// This sum feeds only the clamp below, not the output volume.

@@ -108,20 +108,20 @@ public class TouchMover : MonoBehaviour
 		Color color = Color.Lerp(Globals.colorChangeSystem.GetCurrentBlockColor(), renderer.material.color, colorBlend);
 		objectToMoveGfx.material.SetColor("_Color", color);
 
-		Color color2 = renderer.material.color;
+		Color invertedColor = renderer.material.color;
 		// Inverts the renderer's RGB for the guide graphics, keeping its alpha.
-		color2.r = 1- renderer.material.color.r;
-		color2.g = 1- renderer.material.color.g;
-		color2.b = 1- renderer.material.color.b;
-		Color color3 = Color.Lerp(Globals.colorChangeSystem.GetCurrentBlockColor(), color2, colorBlend);
+		invertedColor.r = 1- renderer.material.color.r;
+		invertedColor.g = 1- renderer.material.color.g;
+		invertedColor.b = 1- renderer.material.color.b;
+		Color guideColor = Color.Lerp(Globals.colorChangeSystem.GetCurrentBlockColor(), invertedColor, colorBlend);
 		// Guide alpha stays faint, scaled between 0.1 and 0.11 of the blended alpha.
-		color3.a *= Mathf.Lerp(0.1f, 0.11f, colorBlend);
+		guideColor.a *= Mathf.Lerp(0.1f, 0.11f, colorBlend);
 		
 		if(gfx)
 		{
 			foreach(Renderer rend in gfx.GetComponentsInChildren<Renderer>())
 			{
-				rend.material.color = color3;
+				rend.material.color = guideColor;
 			}
 		}
 		
