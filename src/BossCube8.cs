@@ -140,14 +140,14 @@ public class BossCube8 : BossCube
         Vector3 reqVelocity = d.normalized * speed;
 
         Vector3 dv = reqVelocity - currentVelocity;
-        // Despite the name this is the plain magnitude; clamping the step to it stops the velocity
+        // This is the plain magnitude; clamping the step to it stops the velocity
         // overshooting the required velocity.
-        float dvsqrMag = dv.magnitude;
+        float dvMag = dv.magnitude;
 
         float dvMagAccel = accel * Time.deltaTime;
-        if (dvMagAccel > dvsqrMag)
+        if (dvMagAccel > dvMag)
         {
-            dvMagAccel = dvsqrMag;
+            dvMagAccel = dvMag;
         }
 
         currentVelocity += dv.normalized * dvMagAccel;

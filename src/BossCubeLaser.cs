@@ -159,12 +159,12 @@ public class BossCubeLaser : BossCube
         Vector3 reqVelocity = d.normalized * speed;
 
         Vector3 dv = reqVelocity - currentVelocity;
-        float dvsqrMag = dv.magnitude;
+        float dvMag = dv.magnitude;
 
         float dvMagAccel = accel * Time.deltaTime;
-        if (dvMagAccel > dvsqrMag)
+        if (dvMagAccel > dvMag)
         {
-            dvMagAccel = dvsqrMag;
+            dvMagAccel = dvMag;
         }
 
         currentVelocity += dv.normalized * dvMagAccel;

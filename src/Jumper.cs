@@ -70,9 +70,9 @@ public class Jumper : MonoBehaviour
 
 	private void PlaySound(AudioSource source)
 	{
-		float alpha = (Globals.player.transform.position - this.transform.position).magnitude;
+		float dist = (Globals.player.transform.position - this.transform.position).magnitude;
 		// Sound plays only within 30 units of the player.
-		if (alpha < 30.0f)
+		if (dist < 30.0f)
 			source.Play();
 	}
 

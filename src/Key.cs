@@ -399,7 +399,7 @@ public class Key : MonoBehaviour
     
     Vector3 delta = target - transform.position;
 
-    float frac = delta.magnitude;
+    float distance = delta.magnitude;
 
     delta.Normalize();
 
@@ -411,11 +411,11 @@ public class Key : MonoBehaviour
 
     // Speed grows with distance up to 8 units, where it reaches speed * 8 per second, and the step
     // is capped at the remaining distance so the key never overshoots.
-    float moveAmount = Mathf.Lerp(min * speed, speed * 8, Mathf.InverseLerp(0, 8, frac)) * Time.deltaTime;
+    float moveAmount = Mathf.Lerp(min * speed, speed * 8, Mathf.InverseLerp(0, 8, distance)) * Time.deltaTime;
 
-    if (moveAmount >= frac)
+    if (moveAmount >= distance)
     {
-      moveAmount = frac;
+      moveAmount = distance;
     }
 
     transform.position = transform.position + delta * moveAmount;
@@ -533,8 +533,8 @@ public class Key : MonoBehaviour
           myIndex++;
         }
 
-        float floatOffsetX = floatOffset.x - ((float)myIndex * 0.6f);
-        float floatOffsetY = floatOffset.y + (float)myIndex * 0.2f ;
+        float floatOffsetX = floatOffset.x - (myIndex * 0.6f);
+        float floatOffsetY = floatOffset.y + myIndex * 0.2f ;
 
         target = new Vector3(mcc.transform.position.x + facingFraction * floatOffsetX + Mathf.Sin(Time.time * (3 + myIndex) + myIndex) * 0.1f, mcc.transform.position.y + floatOffsetY + Mathf.Sin(Time.time * 3 + myIndex) * (0.2f + 0.05f * myIndex), 0);
 

@@ -285,8 +285,8 @@ public class LaserHoverBoss : MonoBehaviour
     private bool UpdateMovement(Vector3 targetPos, float reachedDistance)
     {
         Vector3 accelDir = targetPos - transform.position;
-        float flights = Mathf.Abs(accelDir.x) + 0.000001F;
-        float speedParam = flights / maxSpeedDistance;
+        float horizontalDistance = Mathf.Abs(accelDir.x) + 0.000001F;
+        float speedParam = horizontalDistance / maxSpeedDistance;
 
         float speed = Mathf.Lerp(minSpeed, maxSpeed, speedParam);
 

@@ -73,17 +73,17 @@ public class LevelsManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Bubble sort by x, ascending; sorted means another pass is still needed.
+	/// Bubble sort by x, ascending; swapped means another pass is still needed.
 	/// </summary>
 	private Savepoint[] SortLevelSavePoints( Savepoint[] savepoints)
 	{
 		// quick and dirty..
 		List<Savepoint> list = new List<Savepoint>(savepoints);
 		
-		bool sorted = true;
-		while(sorted)
+		bool swapped = true;
+		while(swapped)
 		{
-			sorted = false;
+			swapped = false;
 			for(int i=0;i<list.Count-1;i++)
 			{
 				if(list[i].transform.position.x > list[i+1].transform.position.x)
@@ -91,7 +91,7 @@ public class LevelsManager : MonoBehaviour
 					Savepoint tmp = list[i];
 					list[i] = list[i+1];
 					list[i+1] = tmp;
-					sorted = true;
+					swapped = true;
 				}
 				
 			}

@@ -258,7 +258,7 @@ public class PlayerReflectionBullet : Bullet {
 
 		Bounds playerBounds = Globals.player.transform.GetChild(0).collider.bounds;
 
-		if (ballType == BallType.World) playerBounds.size *= 1.0f;
+		if (ballType == BallType.World) playerBounds.size *= killDist;
 		else playerBounds.size *= collectDist;
 		bool collected = playerBounds.Contains(pos);
 
@@ -333,7 +333,7 @@ public class PlayerReflectionBullet : Bullet {
 		oldPos = pos;
 		// initialSpeedBoost starts at 1, so the first step moves at 1.25× speed. The boost decays
 		// at 2 per second, reaching normal speed after 0.5 s.
-		Vector3 newPos = velocity * Time.fixedDeltaTime * (1f + initialSpeedBoost * 0.25f);
+		Vector3 step = velocity * Time.fixedDeltaTime * (1f + initialSpeedBoost * 0.25f);
 		initialSpeedBoost = Mathf.Max(0f, initialSpeedBoost - 2f * Time.fixedDeltaTime);
 
 		if (syncAmount > 0f) {
@@ -341,12 +341,12 @@ public class PlayerReflectionBullet : Bullet {
 			// a 0.4 offset takes about 0.08 s.
 			float delta = Time.fixedDeltaTime * worldBallSpeed * 0.75f;
 			if (delta > syncAmount) delta = syncAmount;
-			newPos += Vector3.right * delta * syncSign;
+			step += Vector3.right * delta * syncSign;
 
 			syncAmount -= delta;
 		}
 
-		pos += newPos;
+		pos += step;
 		transform.position = pos;
 
 		Vector3 diff = pos - oldPos;

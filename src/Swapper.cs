@@ -52,10 +52,10 @@ public class Swapper : MonoBehaviour
             
         }
 
-        Globals.player.GetComponent<MyCharacterController>().Respawned += this.OnPlayerKilled;
+        Globals.player.GetComponent<MyCharacterController>().Respawned += this.OnPlayerRespawned;
 	}
 
-    void OnPlayerKilled()
+    void OnPlayerRespawned()
     {
         if (this.swapActivated)
         {
@@ -129,10 +129,10 @@ public class Swapper : MonoBehaviour
 
     }
 
-    public void SetToSecondarySwapper(GameObject obj)
+    public void SetToSecondarySwapper(GameObject primarySwapper)
     {
         firstFrameDisable = true;
-        otherSwapper = obj;
+        otherSwapper = primarySwapper;
     }
 
 	// Update is called once per frame

@@ -98,8 +98,8 @@ public class TunnelBossBlock : MonoBehaviour
 	void AttackState()
 	{
 		// Moves vertically in flySign's direction at attackSpeed units per second.
-		var dir = transform.position + new Vector3(0f, flySign * attackSpeed * Time.deltaTime, 0f);
-		rigidbody.MovePosition(dir);
+		var newPos = transform.position + new Vector3(0f, flySign * attackSpeed * Time.deltaTime, 0f);
+		rigidbody.MovePosition(newPos);
 		attackTimer += Time.deltaTime;
 		// After 2.75 s the block reports finished once and then idles with no state.
 		if(attackTimer > 2.75f)

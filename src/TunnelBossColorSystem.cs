@@ -190,11 +190,11 @@ public class TunnelBossColorSystem : MonoBehaviour
 		}
 	}
 	
-	void StartColorChange(int attackIndex)
+	void StartColorChange(int schemeIndex)
 	{
 		colorChangeActive = true;
 		colorChangeTimer = 0f;
-		colorIndex = attackIndex;
+		colorIndex = schemeIndex;
 	}
 	
 	// Update is called once per frame
