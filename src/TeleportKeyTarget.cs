@@ -81,7 +81,7 @@ public class TeleportKeyTarget : MonoBehaviour {
 
 	int posIndex;
 
-	bool enabled;
+	bool keyShown;
 
 	Vector3 staticKeyAudioStartPos;
 	Transform staticKeyStartParent;
@@ -89,11 +89,11 @@ public class TeleportKeyTarget : MonoBehaviour {
 	void OnBeat() {
 		// Toggles even while the key is collected, so the show and hide phase stays tied to the
 		// beat count.
-		enabled = !enabled;
+		keyShown = !keyShown;
 
 		if (key.IsKeyCollected() || key.IsKeyInUse()) { return; }
 
-		if (enabled) {
+		if (keyShown) {
 			key.transform.position = teleportPositions[posIndex].position;
 			posIndex ++;
 			// posIndex wraps, cycling through the positions in order.
